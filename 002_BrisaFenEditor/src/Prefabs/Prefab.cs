@@ -6,21 +6,6 @@ using Object = UnityEngine.Object;
 namespace BrisaFen.Editor.Prefabs
 {
     /// <summary>
-    /// Contract shared by prefab instance markers so callers can read identity, source asset and
-    /// reference data without depending on the concrete component.
-    /// </summary>
-    public interface IPrefab
-    {
-        IReferenceCollection ReferenceCollection { get; }
-        bool IsConnected {get;set;}
-        Object Object { get; }
-        string AssetGuid { get; }
-        GameObject Asset { get; }
-        string PrefabGuid { get; }
-        Guid ObjectGuid { get; }
-    }
-
-    /// <summary>
     /// Runs in edit mode so OnEnable can strip duplicate markers while editing; in play mode the
     /// component removes itself.
     /// </summary>
