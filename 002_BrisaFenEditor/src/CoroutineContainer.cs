@@ -14,9 +14,8 @@ namespace BrisaFen.Editor
 		/// <returns>The component.</returns>
 		public static CoroutineContainer GetContainer()
 		{
-			// ReferenceEquals skips Unity's overloaded null check, so a destroyed container that
-			// is still referenced is returned as it is.
-			if (ReferenceEquals(_container, null)) {
+			// Unity's null check also counts a destroyed container as missing, so it is replaced.
+			if (_container == null) {
 				_container = FindObjectOfType<CoroutineContainer>();
 				if (ReferenceEquals(_container, null)) {
 					GameObject object_instance = new GameObject("CoroutineUtility");

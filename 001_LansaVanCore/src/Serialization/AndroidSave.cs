@@ -21,9 +21,8 @@ namespace LansaVan.Core.Serialization
     {
         public static System.Reflection.FieldInfo GetFieldInfo(object saveableObject, string fieldName)
         {
-            // Only public static fields are matched, so instance fields or non-public fields come
-            // back as null.
-            return saveableObject.GetType().GetField(fieldName, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
+            // Only public instance fields are matched; non-public fields come back as null.
+            return saveableObject.GetType().GetField(fieldName, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
         }
         
         public static bool IsPrimitive(object data)

@@ -4,11 +4,12 @@ namespace LansaVan.Core.Serialization
 {
     internal class WebGLSaveable
     {
-        internal static void Save(string fullName, byte[] savedObject) { }
+        internal static void Save(string fullName, byte[] savedObject) { PlayerPrefs.SetString(fullName, System.Convert.ToBase64String(savedObject)); }
 
         /// <summary>
-        /// The browser build stores nothing, so callers always get null here.
+        /// The browser build keeps the bytes in PlayerPrefs as Base64 text; callers get that text,
+        /// or null where nothing was saved under this name.
         /// </summary>
-        internal static string Load(string fullName) { return (null); }
+        internal static string Load(string fullName) { return PlayerPrefs.GetString(fullName, null); }
     }
 }
