@@ -60,8 +60,6 @@ doorPrefab.OverrideAsset("door-asset");
 var nested = door.AddComponent<NestedPrefab>();
 door.AddComponent<Guid>().CopyFrom(assetDoor.GetComponent<Guid>());
 handle.AddComponent<Guid>().CopyFrom(assetHandle.GetComponent<Guid>());
-house.GetComponent<Prefab>().ReferenceCollection.Add(house);
-house.GetComponent<Prefab>().ReferenceCollection.Add(door);
 
 Console.BeginGroup();
 Console.Indent++;

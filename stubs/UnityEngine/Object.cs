@@ -1,7 +1,5 @@
 // Stands in for the Unity engine's Object, which cannot run here: a destroyed object compares
 // equal to null, and a plain list of live GameObjects plays the open scene.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Object
@@ -70,8 +68,9 @@ namespace UnityEngine
         {
             foreach (var game_object in GameObject.Scene)
             {
-                foreach (var component in game_object.GetComponents<T>())
-                    return component;
+                var found = game_object.GetComponent<T>();
+                if (found != null)
+                    return found;
             }
             return null;
         }
