@@ -96,9 +96,12 @@ namespace Tests
             var model = marked.AddComponent<ModelModification>();
             var model_components = marked.AddComponent<ModelComponentModification>();
             var overrides = scene.Door.AddComponent<PrefabOverrides>();
+            var unset = Create("Unset");
+            var unset_guid = unset.AddComponent<Guid>();
 
             var log = CaptureLog(() =>
             {
+                unset.AddComponent<Guid>();
                 marked.AddComponent<Guid>();
                 marked.AddComponent<Prefab>();
                 marked.AddComponent<NestedPrefab>();
@@ -107,6 +110,7 @@ namespace Tests
                 scene.Door.AddComponent<PrefabOverrides>();
             });
 
+            Assert.Same(unset_guid, Assert.Single(unset.GetComponents<Guid>()));
             Assert.Same(guid, Assert.Single(marked.GetComponents<Guid>()));
             Assert.Same(prefab, Assert.Single(marked.GetComponents<Prefab>()));
             Assert.Same(nested, Assert.Single(marked.GetComponents<NestedPrefab>()));

@@ -90,6 +90,7 @@ namespace Tests
         public void CleanRelinksByHierarchyPathAndDropsWhatIsGone()
         {
             var scene = BuildNestedScene();
+            Create("Knob", scene.Door);
             var second_handle = Create("Handle", scene.Door);
             second_handle.AddComponent<Guid>().CreateGuid();
             var overrides = scene.Door.AddComponent<PrefabOverrides>();

@@ -201,7 +201,7 @@ namespace BrisaFen.Editor.Prefabs
 		public override int GetHashCode()
 		{
 			// Value must be set; a null Value throws here.
-			return base.GetHashCode() * Value.GetHashCode();
+			return Value.GetHashCode();
 		}
 		
 		public void OverrideGuid(string value)
@@ -259,7 +259,7 @@ namespace BrisaFen.Editor.Prefabs
 				// removed from prefab assets.
 				for (int i = guids.Length-1; i > -1; i--)
 				{
-					if (guids[i] != used_guid)
+					if (!ReferenceEquals(guids[i], used_guid))
 					{
 						DestroyImmediate(guids[i], true);
 					}

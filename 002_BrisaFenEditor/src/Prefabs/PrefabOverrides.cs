@@ -367,14 +367,17 @@ namespace BrisaFen.Editor.Prefabs
 					var tr = transform.Find(_overrideObjects[i].HierarchyPath);
 					if (tr != null)
 					{
-						// Index 0 keeps the Find result; a larger index picks the sibling at that
-						// position, and an index past the last child also keeps the Find result.
+						// Index 0 keeps the Find result; a larger index picks the sibling of the same name
+						// at that position, and an index past the last one also keeps the Find result.
 						if (_overrideObjects[i].Index > 0 && tr.parent != null)
 						{
 							var index = 0;
 							for (var u = 0; u < tr.parent.childCount; u++)
 							{
 								var child = tr.parent.GetChild(u);
+								if (child.name != tr.name)
+									continue;
+
 								if (index == _overrideObjects[i].Index)
 								{
 									tr = child;
