@@ -121,7 +121,7 @@ namespace BrisaFen
 		{
 			// Indents the first line and every line after a newline, e.g. with Indent 1, "a\nb"
 			// becomes "    a\n    b".
-			return ((_indent+message)).Replace("\n", "\n"+_indent);
+			return (_indent+message).Replace("\n", "\n"+_indent);
 		}
 
 		private static string GetIndent()

@@ -147,8 +147,6 @@ namespace BrisaFen.Editor.Prefabs
         public void CreateGuid()
         {
             _guid = Guid.NewGuid();
-            // The guid is converted to string implicitly by the Guid type here, since _guid is a
-            // string.
             if(Config.DEBUG_INFO) Console.Log("Created new GUID for prefab: " + _guid, null);
         }
 

@@ -281,7 +281,6 @@ namespace BrisaFen.Editor.Prefabs
 				return string.Empty;
 			}
 
-			c.GetPropertyAt(index);
 			data.Append("_overrideProperties.Array.data[" + index + "]");
 			return data.ToString();
 		}
@@ -563,8 +562,7 @@ namespace BrisaFen.Editor.Prefabs
 		}
 
 		/// <summary>
-		/// Returns the first entry whose path equals the given one element by element, or -1;
-		/// pathMatch is set on a mismatch, so false means equal.
+		/// Returns the first entry whose path equals the given one element by element, or -1.
 		/// </summary>
 		private int GetPrefabOverrideIndex(string[] path)
 		{
@@ -573,17 +571,17 @@ namespace BrisaFen.Editor.Prefabs
 			{
 				if (_overrideObjects[i].ObjectPath.Length == path.Length)
 				{
-					var pathMatch = false;
+					var pathMismatch = false;
 					for (var u = 0; u < _overrideObjects[i].ObjectPath.Length; u++)
 					{
 						if (_overrideObjects[i].ObjectPath[u] != path[u])
 						{
-							pathMatch = true;
+							pathMismatch = true;
 							break;
 						}
 					}
 
-					if (!pathMatch)
+					if (!pathMismatch)
 					{
 						index = i;
 						break;

@@ -33,11 +33,11 @@ namespace BrisaFen.Editor.Prefabs
 		{
 			get
 			{
-				return _cachedGetIsValid;
+				return _isValidCached;
 			}
 			set
 			{
-				_cachedGetIsValid = value;
+				_isValidCached = value;
 			}
 		}
 
@@ -45,18 +45,18 @@ namespace BrisaFen.Editor.Prefabs
 		{
 			get
 			{
-				return _hasCachedValidation;
+				return _cacheId;
 			}
 			set
 			{
-				_hasCachedValidation = value;
+				_cacheId = value;
 			}
 		}
 
 		[SerializeField] private List<GameObject> _collection = new List<GameObject>();
 
-		private int _hasCachedValidation = -1;
-		private bool _cachedGetIsValid = true;
+		private int _cacheId = -1;
+		private bool _isValidCached = true;
 
 		/// <summary>
 		/// Compares with Guid's == operator, which may also compare prefab identity and not only
